@@ -1,0 +1,10 @@
+namespace Filter.Handlers.Manager
+{
+    /// <summary>
+    /// This is a client-sent byte code; the value must match the client's protocol.
+    /// </summary>
+    enum Manager3TypeClient : byte
+    {
+        BackToCharSelect = 0x1F,
+    }
+}
