@@ -404,7 +404,7 @@ namespace Filter.Utilities
                     {
                         foreach (Int32 ServerNo in Program.IRCConnections.Keys)
                         {
-                            if (Program.ConfigValues.TryGetValue($"IRC{ServerNo}_SendName", out String CheckName) && SplitCommand[2].ToLower() == CheckName.ToLower())
+                            if (Program.ConfigValues.TryGetValue($"IRC{ServerNo}_CheckName", out String CheckName) && SplitCommand[2].ToLower() == CheckName.ToLower())
                             {
                                 Echo.SendWhisper(ClientSocket, $"The server is currently connected.");
                                 return;
@@ -412,12 +412,13 @@ namespace Filter.Utilities
                         }
                         for (Int32 ServerNo = 1; ServerNo < Convert.ToInt32(Program.ConfigValues["IRC_Count"]) + 1; ServerNo++)
                         {
-                            if (Program.ConfigValues.TryGetValue($"IRC{ServerNo}_SendName", out String CheckName))
+                            if (Program.ConfigValues.TryGetValue($"IRC{ServerNo}_CheckName", out String CheckName))
                             {
                                 Console.WriteLine(CheckName);
                                 if (SplitCommand[2].ToLower() == CheckName.ToLower())
                                 {
                                     Echo.SendWhisper(ClientSocket, $"The server is currently disconnected.");
+                                    return;
                                 }
                                 else if (ServerNo == Convert.ToInt32(Program.ConfigValues["IRC_Count"]))
                                 {
@@ -439,7 +440,7 @@ namespace Filter.Utilities
                     {
                         Program.IRCConnect.Disconnect();
                         Program.IRCConnect = new IRCServer(Program.ConfigValues["IRC_ConnectIP"]);
-                        if (Program.IRCConnect.IsConnected == false)
+                        if (Program.IRCConnect.IsConnected != 0)
                         {
                             Echo.SendWhisper(ClientSocket, $"Could not connect to IRC server.");
                         }
@@ -579,13 +580,13 @@ namespace Filter.Utilities
                                         ClientMoney = Program.CharacterData.tUserMoneys.Where(nUserNo => nUserNo.nUserNo == ClientMoney.nUserNo).FirstOrDefault();
                                         ClientMoney.nUserMoney = ClientMoney.nUserMoney - (Convert.ToInt32(SplitCommand[2]) * Convert.ToInt32(Program.ConfigValues["Lottery_Price"]));
                                         Program.CharacterData.tUserMoneys.Attach(ClientMoney);
-                                        var MoneyEntry = Program.AccountData.Entry(ClientMoney);
+                                        var MoneyEntry = Program.CharacterData.Entry(ClientMoney);
                                         MoneyEntry.Property(Propery => Propery.nUserMoney).IsModified = true;
                                         Program.CharacterData.SaveChanges();
                                         var LotteryTickets = Program.GameFilterData.LotteryTickets.Where(nUserNo => nUserNo.nUserNo == ClientMoney.nUserNo).FirstOrDefault();
                                         LotteryTickets.TicketCount = ClientTickets.TicketCount + Convert.ToInt32(SplitCommand[2]);
                                         Program.GameFilterData.LotteryTickets.Attach(LotteryTickets);
-                                        var TicketsEntry = Program.AccountData.Entry(LotteryTickets);
+                                        var TicketsEntry = Program.GameFilterData.Entry(LotteryTickets);
                                         TicketsEntry.Property(Propery => Propery.TicketCount).IsModified = true;
                                         Program.GameFilterData.SaveChanges();
                                         Echo.SendWhisper(ClientSocket, "You bought {0} lottery tickets. Good Luck.", SplitCommand[2]);

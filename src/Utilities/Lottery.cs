@@ -19,8 +19,8 @@ namespace Filter.Utilities
             LotteryTimer = new System.Timers.Timer();
             LotteryTimer.AutoReset = true;
             LotteryTimer.Elapsed += LotteryTimer_Elapsed;
-            // 21600000 ms is six hours.
-            LotteryTimer.Interval = 21600000;
+            // Lottery_Timer hours, as DrawDate counts.
+            LotteryTimer.Interval = TimeSpan.FromHours(Convert.ToInt32(Program.ConfigValues["Lottery_Timer"])).TotalMilliseconds;
         }
         /// <summary>
         /// Does nothing when Lottery_Enabled is false. DrawDate is only used for the countdown text
@@ -44,10 +44,12 @@ namespace Filter.Utilities
             LotteryTimer.Stop();
             Echo.SendWorldMessage(true, "The lottery is being drawn...");
             List<Database.GameFilter.LotteryTicket> Tickets = Program.GameFilterData.LotteryTickets.ToList();
-            // With no ticket rows there is no pot and nothing to clear.
-            if (Tickets.Count == 0)
+            // With no tickets there is no pot and nothing to clear; the next draw is scheduled.
+            if (Tickets.Sum(Ticket => Ticket.TicketCount) == 0)
             {
                 Echo.SendWorldMessage(true, "No one has joined the lottery.");
+                DrawDate = DateTime.Now.AddHours(Convert.ToInt32(Program.ConfigValues["Lottery_Timer"]));
+                LotteryTimer.Start();
                 return;
             }
             // The pot is the sum of TicketCount over all rows. For example, counts 2, 1 and 4 at a
@@ -58,10 +60,9 @@ namespace Filter.Utilities
                 TotalTicketsPurchased += Ticket.TicketCount;
             }
             Random RandomLottery = new Random();
-            // The upper bound is exclusive, so the index stays inside the list. Each row has the
-            // same chance whatever its TicketCount.
-            int Generated = RandomLottery.Next(0, Tickets.Count);
-            Database.GameFilter.LotteryTicket WinningTicket = Tickets[Generated];
+            // Each ticket is one chance: the winning row is the one that holds the drawn ticket.
+            int Generated = RandomLottery.Next(0, TotalTicketsPurchased);
+            Database.GameFilter.LotteryTicket WinningTicket = Tickets.First(Ticket => (Generated -= Ticket.TicketCount) < 0);
             var Winner =
                 Program.ManagerLoggedIn.Where(Character => Character.Character != null
                  && Character.Character.nUserNo == WinningTicket.nUserNo).FirstOrDefault();

@@ -22,9 +22,8 @@ namespace Filter.Handlers.IRC
         [IRCPacketHandler(IRC1TypeServer.SetXor)]
         public static void HandleSetXor(IRCServer ServerSocket, Packet ServerPacket)
         {
-            // Crypto is set up only before the link counts as connected; a later SetXor is
-            // ignored.
-            if (ServerSocket.IsConnected) return;
+            // Nothing is done once the link has dropped.
+            if (ServerSocket.IsConnected != 0) return;
 
             short Unknown;
             if (!ServerPacket.ReadInt16(out Unknown))
@@ -61,7 +60,7 @@ namespace Filter.Handlers.IRC
         [IRCPacketHandler(IRC1TypeServer.CheckString)]
         public static void HandleCheckString(IRCClient ClientSocket, Packet ClientPacket)
         {
-            if (ClientSocket.IsConnected) return;
+            if (ClientSocket.IsConnected != 0) return;
 
             string CheckString;
             if (!ClientPacket.ReadString(out CheckString))
@@ -89,10 +88,12 @@ namespace Filter.Handlers.IRC
             // Only one connection per IRCID; a second peer using the same check string is dropped.
             if(Program.IRCConnections.ContainsKey(ClientSocket.IRCID))
             {
+                ClientSocket.IRCID = -1;
                 ClientSocket.Disconnect();
                 return;
             }
             Program.IRCConnections.Add(ClientSocket.IRCID, ClientSocket);
+            ClientSocket.StartPing();
         }
     }
 }

@@ -1,7 +1,5 @@
-using Filter.Core.Instances;
 using Filter.Networking.Instances;
 using Filter.Networking.Manager;
-using Filter.Utilities.Instances;
 
 namespace Filter.Handlers.Manager
 {
@@ -10,8 +8,8 @@ namespace Filter.Handlers.Manager
         [ManagerPacketHandler(Manager22TypeServer.KingdomQuestList)]
         public static void HandleKingdomQuestList(ManagerServer ServerSocket, Packet ServerPacket)
         {
-            // Passes through only while not yet connected.
-            if (ServerSocket.IsConnected) return;
+            // Nothing is done once the link has dropped.
+            if (ServerSocket.IsConnected != 0) return;
 
             // A client without both an account and a character is disconnected and the packet is
             // dropped.

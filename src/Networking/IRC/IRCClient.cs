@@ -15,7 +15,7 @@ namespace Filter.Networking.IRC
         private FiestaCrypto Crypto;
         private Timer PingTimer;
 
-        public int IRCID;
+        public int IRCID = -1;
 
         public IRCClient(Socket AcceptedSocket, IPEndPoint AcceptedEndPoint) : base(AcceptedSocket, AcceptedEndPoint)
         {
@@ -35,7 +35,7 @@ namespace Filter.Networking.IRC
             this.Crypto = new FiestaCrypto(2);
 
             // The value 2 written here matches the one the local FiestaCrypto is built with.
-            Packet Packet = new Packet(IRC1TypeServer.Crypto1);
+            Packet Packet = new Packet(IRC1TypeServer.SetXor);
             Packet.WriteInt16(2);
 
             this.SendPacket(Packet);

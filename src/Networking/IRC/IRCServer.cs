@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 
 using Filter.Handlers.IRC;
-using Filter.Handlers.Main;
 
 using Filter.Networking.Instances;
 

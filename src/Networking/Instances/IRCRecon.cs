@@ -1,0 +1,10 @@
+namespace Filter.Networking.Instances
+{
+    /// <summary>
+    /// Why a listener is recreated.
+    /// </summary>
+    enum IRCRecon
+    {
+        Restart
+    }
+}
