@@ -17,7 +17,8 @@ namespace Filter.Tests
 {
     /// <summary>
     /// Starts the filter once for the run, as Main does, from the shipped settings with loopback ports,
-    /// IRC as a server that is not the main one, and databases of its own loaded with stubs/*.sql.
+    /// IRC as a server that is not the main one, the second boss back after a second, and databases of
+    /// its own loaded with stubs/*.sql.
     /// The tests play the game clients and the world manager.
     /// </summary>
     static class TestFilter
@@ -39,6 +40,7 @@ namespace Filter.Tests
                     ["Filter_Port"] = FilterPort.ToString(),
                     ["Manager_Port"] = ManagerPort.ToString(),
                     ["IRC_MainServer"] = "false",
+                    ["Boss2_RespawnSeconds"] = "1",
                     ["Database_Account"] = $"Data Source={Folder}/Account.db",
                     ["Database_Character"] = $"Data Source={Folder}/Character.db",
                     ["Database_GameFilter"] = $"Data Source={Folder}/GameFilter.db",
@@ -177,13 +179,13 @@ namespace Filter.Tests
             Xunit.Assert.Equal(Peer.Body(3, 15, Peer.Text(Username, 256)), Player.World.Read());
             Xunit.Assert.Equal(Peer.Body(4, 1, 0), Player.World.Read());
             Player.World.Send(Peer.Body(22, 0x1D));
-            Xunit.Assert.Equal(new[] { $"Welcome {Name}. Type &Help to see the commands you can use." }, Player.Say(null));
+            Xunit.Assert.Equal(new[] { $"Welcome {Name}. Type &Help to see the commands you can use." }, Player.Texts(null, "[22,29]"));
             return Player;
         }
 
         /// <summary>
-        /// Says Text in the party chat, then &Ping; gives the whispers and world messages read before
-        /// Pong, or before the filter closed the link.
+        /// Says Text in the party chat, then &Ping; gives the whispers, world messages and "[header,type]"
+        /// of other packets read before Pong, or before the filter closed the link.
         /// </summary>
         public List<string> Say(string Text)
         {
@@ -201,11 +203,11 @@ namespace Filter.Tests
             for (byte[] Body; (Body = this.Client.Read()) != null;)
             {
                 int Opcode = BitConverter.ToUInt16(Body);
-                string Line = Opcode == (8 << 10 | 0x0D) ? Encoding.Latin1.GetString(Body, 20, Body[19]) : Opcode == (8 << 10 | 0x11) ? Encoding.Latin1.GetString(Body, 3, Body[2]) : null;
+                string Line = Opcode == (8 << 10 | 0x0D) ? Encoding.Latin1.GetString(Body, 20, Body[19])
+                    : Opcode == (8 << 10 | 0x11) ? Encoding.Latin1.GetString(Body, 3, Body[2]) : $"[{Opcode >> 10},{Opcode & 1023}]";
                 if (Line == Until)
                     return Texts;
-                if (Line != null)
-                    Texts.Add(Line);
+                Texts.Add(Line);
             }
             return Texts;
         }
