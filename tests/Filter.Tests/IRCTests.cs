@@ -65,7 +65,7 @@ namespace Filter.Tests
             Assert.Equal(new[] { "The server is currently disconnected." }, Alice.Say("&IRC Status First"));
             Assert.Equal(new[] { "Server not found. Please type &IRC Servers." }, Alice.Say("&IRC Status Third"));
             Assert.Equal(new[] { "Please enter a server to check the status of. Useage: &IRC Status >>Server Name<<." }, Alice.Say("&IRC Status"));
-            Assert.Equal(4, Alice.Say("&IRC").Count - 1);
+            Assert.Equal(5, Alice.Say("&IRC").Count);
             Assert.Equal("&IRC Restart [50] - Restarts the IRC.", Admin.Say("&IRC").Last());
 
             Second.Dispose();

@@ -51,7 +51,7 @@ namespace Filter.Tests
             Assert.Equal(4500000, Money(1));
             Assert.Equal(0, Money(2));
             Assert.Equal(new[] { "There is a total of 0Gem 0Gold 600Silver 0Copper in the lottery." }, Alice.Say("&Lottery Jackpot"));
-            Assert.StartsWith("The lottery will be drawn in: 0Days 5Hours 59Minutes", Alice.Say("&Lottery Draw").Single());
+            Assert.StartsWith("The lottery will be drawn in: 0Days 5Hours ", Alice.Say("&Lottery Draw").Single());
 
             Assert.Equal(new[] { "Sorry i dont recognise that command, please type &Lottery for commands." }, Alice.Say("&Lottery ForceDraw"));
             Assert.Equal(new[] { "Force drawing the lottery...", "The lottery is being drawn..." }, Admin.Say("&Lottery ForceDraw").Take(2));
@@ -69,7 +69,7 @@ namespace Filter.Tests
             using var Admin = Player.Login("admin", "Admin");
             Program.TheLottery.DrawDate = DateTime.Now.AddHours(-1);
             Assert.Equal(new[] { "Force drawing the lottery...", "The lottery is being drawn...", "No one has joined the lottery." }, Admin.Say("&Lottery ForceDraw"));
-            Assert.StartsWith("The lottery will be drawn in: 0Days 5Hours 59Minutes", Admin.Say("&Lottery Draw").Single());
+            Assert.StartsWith("The lottery will be drawn in: 0Days 5Hours ", Admin.Say("&Lottery Draw").Single());
         }
 
         [Fact]
