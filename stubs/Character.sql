@@ -2,7 +2,7 @@
 -- hand (stand-in for rows of the game's Character database). Money is in copper.
 -- Load into the file the filter created: sqlite3 Character.db < stubs/Character.sql
 INSERT OR REPLACE INTO tCharacters (nCharNo, nUserNo, nSlotNo, sID, nLevel, nFame, nMoney, nStrength, nDexterity, nConstitute, nIntelligence, nMentalPower, nAdminLevel) VALUES
-    (1, 1, 0, 'Alice', 40, 120, 1234567, 50, 30, 40, 10, 12, 0),
+    (1, 1, 0, 'Alice', 40, 120, 250123456, 50, 30, 40, 10, 12, 0),
     (2, 2, 0, 'Bob', 25, 10, 50000, 20, 45, 25, 15, 10, 0),
     (3, 3, 0, 'Admin', 100, 0, 0, 99, 99, 99, 99, 99, 50);
 INSERT OR REPLACE INTO tCharacterShapes (nCharNo, nClass, nGender) VALUES (1, 6, 0), (2, 11, 1), (3, 1, 1);

@@ -8,7 +8,7 @@ namespace Filter.Utilities
         /// </summary>
         public static string ConvertMoney(long Copper)
         {
-            return string.Format("{0}Gem {1}Gold {2}Silver {3}Copper", Copper / 100000000000, Copper / 1000000 % 100, Copper / 1000 % 1000, Copper % 1000);
+            return string.Format("{0}Gem {1}Gold {2}Silver {3}Copper", Copper / 100000000, Copper / 1000000 % 100, Copper / 1000 % 1000, Copper % 1000);
         }
     }
 }

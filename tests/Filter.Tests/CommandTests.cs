@@ -100,7 +100,7 @@ namespace Filter.Tests
             Assert.Equal(new[] { "Please enter a players name. Useage: &Info >>Player Name<<." }, Bob.Say("&Info"));
             Assert.Equal(new[] { NoInjection }, Bob.Say("&Info Alice;"));
             Assert.Equal(new[] { NotFound }, Bob.Say("&Info Nobody"));
-            Assert.Equal(new[] { "Information about Alice:", "Level: 40", "Fame: 120", "Money: 0Gem 1Gold 234Silver 567Copper", "STR: 50", "DEX: 30",
+            Assert.Equal(new[] { "Information about Alice:", "Level: 40", "Fame: 120", "Money: 2Gem 50Gold 123Silver 456Copper", "STR: 50", "DEX: 30",
                 "END: 40", "INT: 10", "SPR: 12", "Class: Cleric", "Gender: Female", "Guild: Wanderers", "Marriage Status: In relationship", "Partner name: Bob" },
                 Bob.Say("&Info alice"));
             Assert.Equal(new[] { "Class: Fighter", "Gender: Male", "Marriage Status: Alone" }, Bob.Say("&Info Admin").Skip(9));
