@@ -344,14 +344,17 @@ namespace Filter.Utilities
                         {
                             Echo.SendWhisper(ClientSocket, $"Marriage Status: In relationship");
                             var InfoMarriedCharacter = Program.CharacterData.tCharacters.Where(nCharNo => nCharNo.nCharNo == InfoMarriage.nPartnerCharNo).FirstOrDefault();
-                            Program.CharacterData.Entry(InfoMarriedCharacter).Reload();
-                            if (InfoMarriage.nStatus == 1)
+                            if (InfoMarriedCharacter != null)
                             {
-                                Echo.SendWhisper(ClientSocket, "Partner name: {0}", InfoMarriedCharacter.sID);
-                            }
-                            else
-                            {
-                                Echo.SendWhisper(ClientSocket, "Spouse name: {0}", InfoMarriedCharacter.sID);
+                                Program.CharacterData.Entry(InfoMarriedCharacter).Reload();
+                                if (InfoMarriage.nStatus == 1)
+                                {
+                                    Echo.SendWhisper(ClientSocket, "Partner name: {0}", InfoMarriedCharacter.sID);
+                                }
+                                else
+                                {
+                                    Echo.SendWhisper(ClientSocket, "Spouse name: {0}", InfoMarriedCharacter.sID);
+                                }
                             }
                         }
                         else
@@ -749,7 +752,11 @@ namespace Filter.Utilities
                 {
                     Echo.SendWhisper(ClientSocket, $"No injection thanks. ~Belrarex.");
                 }
-                else if (SplitCommand.Length == 3 && Injection.IsInt32(SplitCommand[2]) && Convert.ToInt32(SplitCommand[2]) > 72)
+                else if (SplitCommand.Length == 3 && !Injection.IsInt32(SplitCommand[2]))
+                {
+                    Echo.SendWhisper(ClientSocket, "Please enter a valid time. Input: {0}.", SplitCommand[2]);
+                }
+                else if (SplitCommand.Length == 3 && Convert.ToInt32(SplitCommand[2]) > 72)
                 {
                     Echo.SendWhisper(ClientSocket, "You cannot jail for more then 72 hours. You tried to jail for {0} hours.", SplitCommand[2]);
                 }

@@ -148,6 +148,7 @@ namespace Filter.Tests
             Assert.Equal(new[] { "Please enter a player to be jailed. Useage: &Jail >>Player Name<< >>Time (Hours)<<." }, Admin.Say("&Jail"));
             Assert.Equal(new[] { NoInjection }, Admin.Say("&Jail Bob!"));
             Assert.Equal(new[] { "You cannot jail for more then 72 hours. You tried to jail for 73 hours." }, Admin.Say("&Jail Bob 73"));
+            Assert.Equal(new[] { "Please enter a valid time. Input: six." }, Admin.Say("&Jail Bob six"));
             Assert.Equal(new[] { NotFound }, Admin.Say("&Jail Nobody"));
             Assert.Equal(new[] { "Player will be jailed next time they join the game. Time: 2 hours." }, Admin.Say("&Jail bob 2"));
             Assert.Equal(new[] { "You have been jailed for 2 hours." }, Bob.Texts(null, null));

@@ -43,7 +43,7 @@ namespace Filter.Networking.IRC
 
         public void StartPing()
         {
-            // Pings every 2000 ms until stopped; Elapsed runs on a thread-pool thread,
+            // Pings every 2000 ms until the link drops; Elapsed runs on a thread-pool thread,
             // concurrently with receives.
             this.PingTimer = new Timer();
             this.PingTimer.AutoReset = true;
@@ -107,6 +107,7 @@ namespace Filter.Networking.IRC
 
         public override void Disconnected()
         {
+            this.PingTimer?.Dispose();
             // -1 marks a client that was never registered in IRCConnections.
             if (this.IRCID != -1)
                 Program.IRCConnections.Remove(this.IRCID);
