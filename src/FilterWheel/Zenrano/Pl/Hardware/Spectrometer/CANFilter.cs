@@ -44,9 +44,7 @@ namespace Zenrano.Pl.Hardware.Spectrometer
                     var islPortNames = false;
                     foreach (var portName in portNames)
                     {
-                        // This is a substring match, so "COM1" is also accepted when only "COM10"
-                        // exists.
-                        if (portName.Contains(_portName))
+                        if (portName == _portName)
                         {
                             islPortNames = true;
                             break;
@@ -59,8 +57,11 @@ namespace Zenrano.Pl.Hardware.Spectrometer
                     }
                     _port.Open();
                     // Open succeeds on any existing port, so a real reply is needed to tell the
-                    // wheel apart from another device.
-                    return Valid();
+                    // wheel apart from another device; without one the port is closed again.
+                    if (Valid())
+                        return true;
+                    _port.Close();
+                    return false;
                 }
                 return false;
             }
@@ -94,8 +95,7 @@ namespace Zenrano.Pl.Hardware.Spectrometer
         /// <returns></returns>
         private bool Valid()
         {
-            // 9999 is the failure value from GetCurrenFilter. A plain 0 still passes, including
-            // the 0 returned when Send fails.
+            // 9999 is the failure value from GetCurrenFilter, also when Send fails.
             var resut = GetCurrenFilter() != 9999;
             if (!resut)
             {
@@ -148,8 +148,7 @@ namespace Zenrano.Pl.Hardware.Spectrometer
         {
             try
             {
-                // Any other index leaves bytes 4 and 5 as the previous call set them, so the wheel
-                // is sent the last target again.
+                // Any other index is refused, so the wheel is not sent the last target again.
                 switch (index)
                 {
                     case 0:
@@ -176,6 +175,8 @@ namespace Zenrano.Pl.Hardware.Spectrometer
                         this.hexBytesSet[4] = 0x3C;
                         this.hexBytesSet[5] = 0x00;
                         break;
+                    default:
+                        return false;
                 };
                 //确定方向
                 var filterCurrent = GetCurrenFilter();
@@ -253,8 +254,7 @@ namespace Zenrano.Pl.Hardware.Spectrometer
         /// <returns></returns>
         public uint GetCurrenFilter()
         {
-            // Stays 0 when the port is closed or the send fails, so those cases look like position
-            // 0 and not like the 9999 failure value.
+            // Stays 0 when the port is closed; a failed send gives the 9999 failure value.
             uint endResult = 0;
             try
             {
@@ -263,7 +263,7 @@ namespace Zenrano.Pl.Hardware.Spectrometer
                     var result = this.Send(hexBytesGet);
                     if (!result)
                     {
-                        return endResult;
+                        return 9999;
                     }
                     int len = 0;
                     byte[] buffer = new byte[0];
