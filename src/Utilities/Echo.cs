@@ -11,11 +11,11 @@ namespace Filter.Utilities
         public static void SendWhisper(Networking.Manager.ManagerClient ClientSocket, string Message, params object[] Args)
         {
             string FormatMessage = string.Format(Message, Args);
-            var User = new Networking.Instances.Packet(Handlers.Manager.Manager8TypeServer.WhisperMessage);
-            User.WriteString("Echo", 16);
-            User.WriteByte(7);
-            User.WriteString(FormatMessage, true);
-            ClientSocket.SendPacket(User);
+            var Whisper = new Networking.Instances.Packet(Handlers.Manager.Manager8TypeServer.WhisperMessage);
+            Whisper.WriteString("Echo", 16);
+            Whisper.WriteByte(7);
+            Whisper.WriteString(FormatMessage, true);
+            ClientSocket.SendPacket(Whisper);
         }
         /// <summary>
         /// This sends to every logged-in client whatever SendToAll holds.

@@ -25,14 +25,14 @@ namespace Filter.Handlers.IRC
             // Nothing is done once the link has dropped.
             if (ServerSocket.IsConnected != 0) return;
 
-            short Unknown;
-            if (!ServerPacket.ReadInt16(out Unknown))
+            short XorOffset;
+            if (!ServerPacket.ReadInt16(out XorOffset))
             {
                 ServerSocket.Disconnect();
                 return;
             }
 
-            ServerSocket.Crypto = new FiestaCrypto(Unknown);
+            ServerSocket.Crypto = new FiestaCrypto(XorOffset);
 
             Packet Reply = new Packet(IRC1TypeServer.CheckString);
 
