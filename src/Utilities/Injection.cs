@@ -13,7 +13,7 @@ namespace Filter.Utilities
             foreach (char Item in Message)
             {
                 // char.IsLetterOrDigit accepts non-Latin letters and digits too.
-                if ((!char.IsLetterOrDigit(Item)) && (Item != Convert.ToChar("'")) && (Item != ' ') && (Item != '#') && (Item != '$') && (Item != '.') &&
+                if ((!char.IsLetterOrDigit(Item)) && (Item != '\'') && (Item != ' ') && (Item != '#') && (Item != '$') && (Item != '.') &&
                     (Item != ',') && (Item != '!') && (Item != '@') && (Item != '^') && (Item != '&') && (Item != '*') && (Item != ':') && (Item != ';') && (Item != '\\')
                     && (Item != '-') && (Item != '_') && (Item != '+') && (Item != '=') && (Item != '"') && (Item != '<') && (Item != '>') && (Item != '/') && (Item != '~')
                     && (Item != '?') && (Item != '[') && (Item != ']') && (Item != '(') && (Item != ')'))

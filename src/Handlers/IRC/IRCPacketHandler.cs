@@ -12,6 +12,6 @@ namespace Filter.Handlers.IRC
         /// <summary>
         /// Every IRC1TypeServer value is registered under header 1.
         /// </summary>
-        public IRCPacketHandler(IRC1TypeServer Type) : this((byte)1, Convert.ToByte(Type)) { }
+        public IRCPacketHandler(IRC1TypeServer Type) : this(1, Convert.ToByte(Type)) { }
     }
 }

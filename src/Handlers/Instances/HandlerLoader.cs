@@ -42,10 +42,10 @@ namespace Filter.Handlers.Instances
         /// </summary>
         public Action GetAction(MethodInfo TypeMethod, params object[] Args)
         {
-            return (Action)(() =>
+            return () =>
             {
                 TypeMethod.Invoke(null, Args);
-            });
+            };
         }
     }
 }

@@ -35,9 +35,9 @@ namespace Filter.Networking.Instances
             this.WriteInt16((short)(Header << 10 | Type));
         }
 
-        public Packet(IRC1TypeServer Type) : this((byte)1, (byte)Type) { }
-        public Packet(Manager8TypeServer Type) : this((byte)8, (byte)Type) { }
-        public Packet(Manager25TypeServer Type) : this((byte)25, (byte)Type) { }
+        public Packet(IRC1TypeServer Type) : this(1, (byte)Type) { }
+        public Packet(Manager8TypeServer Type) : this(8, (byte)Type) { }
+        public Packet(Manager25TypeServer Type) : this(25, (byte)Type) { }
 
         public bool SetHeaderAndType()
         {
