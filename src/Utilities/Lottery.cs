@@ -96,14 +96,9 @@ namespace Filter.Utilities
         }
         public string LotteryTime()
         {
-            DateTime Now = DateTime.Now;
-            double Text;
-            TimeSpan Span;
             // This is negative once DrawDate has passed. 90061 seconds prints as 1Days 1Hours
             // 1Minutes 1Seconds.
-            TimeSpan Time = DrawDate - Now;
-            Text = Time.TotalSeconds;
-            Span = TimeSpan.FromSeconds(Text);
+            TimeSpan Span = DrawDate - DateTime.Now;
             return string.Format("{0}Days {1}Hours {2}Minutes {3}Seconds", Span.Days, Span.Hours, Span.Minutes, Span.Seconds);
         }
     }

@@ -38,12 +38,7 @@ namespace Filter.Utilities
         }
         public string RespawnTime()
         {
-            DateTime Now = DateTime.Now;
-            double Text;
-            TimeSpan Span;
-            TimeSpan Time = RespawnDate - Now;
-            Text = Time.TotalSeconds;
-            Span = TimeSpan.FromSeconds(Text);
+            TimeSpan Span = RespawnDate - DateTime.Now;
             return string.Format("{0}Days {1}Hours {2}Minutes {3}Seconds", Span.Days, Span.Hours, Span.Minutes, Span.Seconds);
         }
         private System.Timers.Timer BossTimer;
