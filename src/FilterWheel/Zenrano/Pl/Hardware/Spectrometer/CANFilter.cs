@@ -41,16 +41,16 @@ namespace Zenrano.Pl.Hardware.Spectrometer
                 if (!_port.IsOpen)
                 {
                     var portNames = SerialPort.GetPortNames();
-                    var islPortNames = false;
+                    var isInPortNames = false;
                     foreach (var portName in portNames)
                     {
                         if (portName == _portName)
                         {
-                            islPortNames = true;
+                            isInPortNames = true;
                             break;
                         }
                     }
-                    if (!islPortNames)
+                    if (!isInPortNames)
                     {
                         MessageBox.Show($"The current serial port {_portName} does not exist. Please confirm the connection! \r\n当前串口_{_portName}_不存在，请确认连接！", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         return false;
@@ -104,25 +104,25 @@ namespace Zenrano.Pl.Hardware.Spectrometer
             return resut;
         }
         /// <summary>
-        /// A is the target and B is the current position, both in degrees. Returns 0x01 when going
-        /// from B up to A is no longer than going down.
+        /// The target and current positions, in degrees. Returns 0x01 when going from current up
+        /// to target is no longer than going down.
         /// </summary>
-        private byte GetDirec(uint A, uint B)
+        private byte GetDirec(uint target, uint current)
         {
             try
             {
                 //转 360°
-                if (A == 0)
+                if (target == 0)
                 {
                     // A target of 0 is treated as 360 so the arithmetic below matches a full turn.
-                    // For example, with A=0 and B=300, delta1 is 60 and delta2 is 300, which gives
-                    // 0x01.
-                    A = 360;
+                    // For example, with target=0 and current=300, delta1 is 60 and delta2 is 300,
+                    // which gives 0x01.
+                    target = 360;
                 }
-                // The unsigned wraparound cancels out for A and B up to 360. For example, with
-                // A=60 and B=300, delta1 is 120 and delta2 is 240, which gives 0x01.
-                uint delta1 = (A - B + 360) % 360;
-                uint delta2 = (B - A + 360) % 360;
+                // The unsigned wraparound cancels out for target and current up to 360. For example,
+                // with target=60 and current=300, delta1 is 120 and delta2 is 240, which gives 0x01.
+                uint delta1 = (target - current + 360) % 360;
+                uint delta2 = (current - target + 360) % 360;
 
                 if (delta1 <= delta2)
                 {
@@ -180,9 +180,7 @@ namespace Zenrano.Pl.Hardware.Spectrometer
                 };
                 //确定方向
                 var filterCurrent = GetCurrenFilter();
-                var filterToBe = index;
-                var direction = GetDirec(filterToBe, filterCurrent);
-                hexBytesSet[1] = direction;
+                hexBytesSet[1] = GetDirec(index, filterCurrent);
                 //写入
                 if (!this.Send(this.hexBytesSet))
                 {
@@ -260,8 +258,7 @@ namespace Zenrano.Pl.Hardware.Spectrometer
             {
                 if (_port.IsOpen)
                 {
-                    var result = this.Send(hexBytesGet);
-                    if (!result)
+                    if (!this.Send(hexBytesGet))
                     {
                         return 9999;
                     }
@@ -280,10 +277,8 @@ namespace Zenrano.Pl.Hardware.Spectrometer
                     }
                     // Bytes 4 to 7 are read in machine byte order. A reply shorter than 8 bytes
                     // throws and ends up as 9999 with a message box.
-                    var start = ToUInt32(buffer.Skip(4).Take(4).ToArray(), 0);
-
-	                var temp = TranResult(start);
-                    endResult = GetRealPos(temp);
+                    var motorPos = ToUInt32(buffer.Skip(4).Take(4).ToArray(), 0);
+                    endResult = GetRealPos(TranResult(motorPos));
                 }
                 return endResult;
             }
