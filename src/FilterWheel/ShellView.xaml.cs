@@ -19,7 +19,7 @@ namespace Filter
         /// These are static, so every ShellView shares one language and one link state.
         /// </summary>
         static int langueueIndex = 0;
-        static bool _isStatus = false;
+        static bool _isConnected = false;
         public ShellView()
         {
             InitializeComponent();
@@ -33,9 +33,9 @@ namespace Filter
                 {
                     // The state is stored so that a later language switch can redraw the status
                     // text without a new message.
-                    _isStatus = e.isEnable;
-                    StatusBorder.Background = _isStatus ? Brushes.Green : Brushes.Red;
-                    StatusText.Text = _isStatus ? (langueueIndex == 0 ? "断连" : "Disconnected") : (langueueIndex == 0 ? "连接" : "Connected");
+                    _isConnected = e.isEnable;
+                    StatusBorder.Background = _isConnected ? Brushes.Green : Brushes.Red;
+                    StatusText.Text = _isConnected ? (langueueIndex == 0 ? "断连" : "Disconnected") : (langueueIndex == 0 ? "连接" : "Connected");
                 });
 
             });
@@ -49,13 +49,13 @@ namespace Filter
                     switch (langueueIndex)
                     {
                         case 0:
-                            StatusText.Text = _isStatus ? "断连" :  "连接";
+                            StatusText.Text = _isConnected ? "断连" :  "连接";
                             txtCom.Text =  "COM";
                             RadioButtonTitle.Text ="转轮位置";
                             Title = "Zenrano电动滤光轮";
                             break;
                         case 1:
-                            StatusText.Text = _isStatus ? "Disconnected" : "Connected";
+                            StatusText.Text = _isConnected ? "Disconnected" : "Connected";
                             txtCom.Text = "COM";
                             RadioButtonTitle.Text = "Current Position";
                             Title = "Zenrano Motorized Filter Wheel";
